@@ -1,0 +1,9 @@
+namespace BeanPicture
+{
+    public class MyClass
+    {
+        public MyClass()
+        {
+        }
+    }
+}

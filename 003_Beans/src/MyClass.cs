@@ -1,0 +1,11 @@
+using WComp.Beans;
+
+namespace beanEnableDetection
+{
+	public class MyClass
+	{
+		public MyClass()
+		{
+		}
+	}
+}

@@ -1,0 +1,5 @@
+using WComp.Beans;
+
+namespace beanPanorama{
+	public class MyClass {
+		public MyClass(){}}}

@@ -1,0 +1,6 @@
+namespace beanPicLoader
+{ 
+    public class MyClass
+    {
+    }
+}
