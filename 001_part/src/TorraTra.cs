@@ -15,7 +15,7 @@ namespace WComp.UPnPDevice
         private bool _isConnected = false;
         private OpenSource.UPnP.UPnPDevice _device = null;
         private OpenSource.UPnP.UPnPDeviceFactory _factory = null;
-        private string _uri = "http://192.168.43.2:33494/";
+        private string _uri = Environment.GetEnvironmentVariable("TORRATRA_URI") ?? "http://192.168.43.2:33494/";
         private OpenSource.UPnP.UPnPService _upnporgIdCameraService;
         private OpenSource.UPnP.UPnPStateVariable _take_Subscription = null;
         private _upnporgIdCameraService_ListeningCamera_Handler m__ListeningCamera_EventHandler;
@@ -792,4 +792,8 @@ namespace WComp.UPnPDevice
             }
         }
     }
+
+    public delegate void VoidDelegateHandler();
+
+    public delegate void StringDelegateHandler(string s);
 }
