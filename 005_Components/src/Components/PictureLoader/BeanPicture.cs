@@ -75,6 +75,7 @@ namespace WComp.Beans
             {
                 enableSync = true;
                 FireIsNotUploading(true);
+                FireEmptyFolder(true);
             }
         }
 
