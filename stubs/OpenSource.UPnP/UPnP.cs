@@ -95,7 +95,6 @@ namespace OpenSource.UPnP
         private string serviceType;
         private Uri controlUrl;
         private Uri eventUrl;
-        private string sid;
         private Timer renewal;
 
         internal string ServiceID { get; private set; }
@@ -210,7 +209,7 @@ namespace OpenSource.UPnP
             using (HttpResponseMessage response = await Http.SendAsync(request))
             {
                 if (!response.IsSuccessStatusCode || !response.Headers.TryGetValues("SID", out var sids)) return false;
-                sid = sids.First();
+                string sid = sids.First();
                 if (response.Headers.TryGetValues("TIMEOUT", out var granted) && int.TryParse(granted.First().Replace("Second-", ""), out int s)) seconds = s;
                 renewal?.Dispose();
                 renewal = new Timer(_ => Subscribe("SID", sid, seconds).ContinueWith(t => t.Exception), null, seconds * 500, Timeout.Infinite);
