@@ -57,6 +57,30 @@ namespace QuaneroTracker.Tests
         }
 
         [Fact]
+        public void A_failed_upload_keeps_the_picture_and_lets_the_next_sync_run()
+        {
+            var seen = new List<string>();
+            beanPicLoader loader = Loader(seen);
+            loader.IP = "127.0.0.1";
+            loader.Port = RobotFixture.FreePort().ToString();
+            try
+            {
+                loader.sync("a.jpg");
+                seen.Clear();
+                Assert.ThrowsAny<Exception>(() => loader.receivePicture(Convert.ToBase64String(new byte[] { 1, 2 })));
+                Assert.Equal(new[] { "not uploading True" }, seen);
+
+                seen.Clear();
+                loader.sync("a.jpg");
+                Assert.Equal(new[] { "download a.jpg", "not uploading False" }, seen);
+            }
+            finally
+            {
+                File.Delete("a.jpg");
+            }
+        }
+
+        [Fact]
         public void Sync_does_nothing_while_disabled()
         {
             var seen = new List<string>();

@@ -62,7 +62,16 @@ namespace WComp.Beans
 
             paths.RemoveAt(paths.Count - 1);
 
-            uploadImageToServer(image64);
+            try
+            {
+                uploadImageToServer(image64);
+            }
+            catch
+            {
+                enableSync = true;
+                FireIsNotUploading(true);
+                throw;
+            }
 
             FireDeletePictureFromHiboo(fileName);
 
