@@ -68,8 +68,7 @@ namespace WComp.Beans
             }
             catch
             {
-                enableSync = true;
-                FireIsNotUploading(true);
+                EnableSync = true;
                 throw;
             }
 
