@@ -97,10 +97,9 @@ namespace WComp.Beans
 
             string url = "http://" + ip + ":" + port + "/api/";
 
-            byte[] imageId = null;
-            imageId = client.UploadFile(url, fileName);
+            byte[] response = client.UploadFile(url, fileName);
 
-            if (imageId != null && Encoding.UTF8.GetString(imageId).Equals("done"))
+            if (response != null && Encoding.UTF8.GetString(response).Equals("done"))
             {
                 FirePathPicture(url + fileName);
             }
@@ -161,11 +160,11 @@ namespace WComp.Beans
             }
         }
 
-        private void FireEmptyFolder(bool path)
+        private void FireEmptyFolder(bool empty)
         {
             if (null != BooleanValueEmptyFolderEvent)
             {
-                BooleanValueEmptyFolderEvent(path);
+                BooleanValueEmptyFolderEvent(empty);
             }
         }
 
