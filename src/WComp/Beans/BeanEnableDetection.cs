@@ -13,7 +13,7 @@ namespace WComp.Beans
 	public class BeanEnableDetection
 	{
 		public delegate void EnableValueEventHandler(bool val);
-		public event BeanEnableDetection.EnableValueEventHandler EventHandler;
+		public event EnableValueEventHandler EventHandler;
 		private bool onOff;
 
 		public bool OnOff
@@ -62,11 +62,9 @@ namespace WComp.Beans
 		}
 		private void handleNewEvent(bool _onOff, bool _isNotUploading, bool _takePictureOk)
 		{
-			bool _newEnabledEventVal = (_onOff && 
+			FireEnableDetectionEvent(_onOff && 
 				_isNotUploading && 
 				_takePictureOk);
-			
-			FireEnableDetectionEvent(_newEnabledEventVal);
 		}
 	}
 }
